@@ -1,0 +1,128 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Security.Permissions;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Evvero.Message;
+using Sony.VFTV.AppUtility;
+using Sony.VFTV.DOL;
+using Sony.VFTV.DOL.Channel;
+using Sony.VFTV.DOL.Content;
+using Sony.VFTV.Service.DataManagement;
+using Sony.VFTV.VEP.Common.Network;
+using Sony.VFTV.VEP.Manager.TransferManager;
+using Sony.VFTV.VEP.Manager.FrameWorkManager;
+using Sony.VFTV.VEP.Manager.PortingManager;
+using Sony.VFTV.VEP.Logger;
+
+using Sony.VFTV.UI.VFTVUIVPM;
+using Sony.VFTV.UI.VFTVUISTF;
+
+namespace Sony.VFTV.UI.VFTVUIPermanent
+{
+    /// <summary>
+    /// 電源管理
+    /// </summary>
+    public class PowerManager : IDisposable
+    {
+
+        #region const
+        private const int ONESECOND  = 60;
+        private const int TWOSECOND  = 120;
+        private const int THREESECOND  = 180;
+        private const int THOUSAND = 1000;
+        #endregion
+
+        private Sony.VFTV.UI.BrowserDefinition.ThreadedTaskQueueBase _PowerManagerThread = new Sony.VFTV.UI.BrowserDefinition.ThreadedTaskQueueBase();
+
+        [DllImport("kernel32.dll")]
+
+        private static extern EXECUTION_STATE SetThreadExecutionState(EXECUTION_STATE esFlags);
+
+        [DllImport("kernel32.dll")]
+        private static extern EXECUTION_STATE GetThreadExecutionState();
+
+        [DllImport("kernel32.dll")]
+        private static extern bool IsSystemResumeAutomatic();
+
+
+
+
+        [DllImport("Kernel32.dll")]
+        internal static extern IntPtr CreateWaitableTimer(IntPtr lpTimerAttributes, bool bManualReset, string lpTimerName);
+
+        private class MessageForm : Form
+        {
+            private MessageForm(){}
+        };
+
+        private IntPtr _TimerHandler  = IntPtr.Zero;
+        private IntPtr _AutoReservationTimerHandler = IntPtr.Zero;
+
+
+        /// <summary>
+        /// dispose
+        /// </summary>
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        /// <summary>
+        /// dispose
+        /// </summary>
+        /// <param name="flag"></param>
+        protected virtual void Dispose(bool flag)
+        {
+        }
+
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        public PowerManager()
+        {
+        }
+
+        private void TimerDelegate_EventHandler(object wakeup)
+        {
+        }
+
+        internal void PowerManagerThreadDispose()
+        {
+        }
+
+        private void SetWaitableInfo()
+        {
+        }
+
+        /// <summary>
+        /// away mode設定
+        /// </summary>
+        internal void SetSystemAwayMode()
+        {
+        }
+
+        private void SetAwayMode(object parameter)
+        {
+        }
+
+        /// <summary>
+        /// away mode off設定
+        /// </summary>
+        private void SetSystemNoAwayMode()
+        {
+        }
+
+        private void SetNotAwayMode(object parameter)
+        {
+        }
+
+        /// <summary>
+        /// suspend
+        /// </summary>
+        internal void SuspendSystem()
+        {
+        }
+    }
+}
