@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using Evvero.Message;
-using Sony.VFTV.VEP.Common.Network;
-using Sony.VFTV.VEP.Manager.TransferManager;
-using Sony.VFTV.VEP.Manager.FrameWorkManager;
-using Sony.VFTV.VEP.Manager.PortingManager;
 using Sony.VFTV.UI.VFTVUIInterfaceManager;
 using Sony.VFTV.UI.VFTVUIPermanent;
 

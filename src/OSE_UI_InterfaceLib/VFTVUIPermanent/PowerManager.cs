@@ -3,20 +3,7 @@ using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using Evvero.Message;
-using Sony.VFTV.AppUtility;
-using Sony.VFTV.DOL;
-using Sony.VFTV.DOL.Channel;
-using Sony.VFTV.DOL.Content;
-using Sony.VFTV.Service.DataManagement;
-using Sony.VFTV.VEP.Common.Network;
-using Sony.VFTV.VEP.Manager.TransferManager;
-using Sony.VFTV.VEP.Manager.FrameWorkManager;
-using Sony.VFTV.VEP.Manager.PortingManager;
-using Sony.VFTV.VEP.Logger;
 
-using Sony.VFTV.UI.VFTVUIVPM;
-using Sony.VFTV.UI.VFTVUISTF;
 
 namespace Sony.VFTV.UI.VFTVUIPermanent
 {

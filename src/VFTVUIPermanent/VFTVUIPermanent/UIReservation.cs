@@ -23,6 +23,16 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             NORMAL            
         } 
 
+        public enum ReserveThreadEnum
+        {
+            Reserve_Creat,
+            Reserve_Destroy,
+            Reserve_Suspend,
+            Reserve_Resume,
+            Reserve_Restart,
+            Reserve_EPGUpdate_Start
+        }
+
         private const int AutoReserveStartTime = 2;
 
         private const int AutoReserveMaxCount = 200;

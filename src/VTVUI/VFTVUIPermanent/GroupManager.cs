@@ -58,6 +58,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
             // For AVC issue
             initAVC = new Thread(new ThreadStart(InitAVCSupportedValue));
+            _GetThumbNailThread = initAVC;
             initAVC.Start();
         }
         #endregion[GroupManager 构造函数]

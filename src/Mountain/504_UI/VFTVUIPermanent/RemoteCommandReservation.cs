@@ -175,7 +175,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             try
             {
                 string result = string.Empty;
-                EntryListInfoManager.SetEntryList(ref _EntryList, out result);
+                EntryListInfoManager.SetEntryList(ref _EntryList, ref result);
                 SettingManager.SystemSettingInstance.SetSystemSetting("iCommand", "EntryList", result.ToString());
             }
             catch (Exception ex)

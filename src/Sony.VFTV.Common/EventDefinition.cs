@@ -1,0 +1,92 @@
+namespace Sony.VFTV.Common
+{
+    /// <summary>
+    /// The events that the framework and the modules send each other.
+    /// </summary>
+    public enum EVENT_ID
+    {
+        EVENT_FRAMEWORK_INITIALIZE,
+        EVENT_FRAMEWORK_RESERVE,
+        EVENT_FRAMEWORK_ISLOADED,
+        EVENT_APP_TUNE_SERVICE_IND,
+        EVENT_APP_TUNE_SERVICE_CHNAGED,
+        EVENT_APP_TUNE_SERVICE_ENTERSTANDBY,
+        EVENT_WINDOW_MESSAGE_INTERUPT,
+        EVENT_APP_DATABASE_FINISH_INIT,
+        EVENT_APP_DATABASE_DVB_UPDATE,
+        EVENT_APP_DATABASE_EPG_UPDATE,
+        EVENT_APP_SETTING_CHANGE,
+        EVENT_APP_AVCEVENT,
+        EVENT_APP_AutoReserve,
+        EVENT_APP_MODULE_GET_THUMBNAILBUFFER_START,
+        EVENT_APP_MODULE_REC_UPDATE,
+        EVENT_APP_EXPORTER_SENDMESSAGE,
+        EVENT_APP_EXPORTER_SENDMESSAGE2,
+        EVENT_APP_CONTENT_DIRECTORY_CHANGE,
+        EVENT_APP_VIEW_CHANGE,
+        EVENT_APP_INDEPENDENT_VIEW_CHANGE
+    }
+
+    /// <summary>
+    /// The sub events; the framework's initialize steps keep this order.
+    /// </summary>
+    public enum EVENT_SUBID
+    {
+        NULL,
+        EVENT_SUBID_FRAMEWORK_INITIALIZE_REG_NOTIFYEVENT,
+        EVENT_SUBID_FRAMEWORK_INITIALIZEUID_POSTINIT,
+        EVENT_SUBID_FRAMEWORK_INITIALIZE_POSTFINI,
+        EVENT_SUBID_FRAMEWORK_INITIALIZE_RELEASE,
+        EVENT_SUBID_FRAMEWORK_INITIALIZE_CURRENT_RECIEVENOTIFY,
+        EVENT_SUBID_FRAMEWORK_INITIALIZE_GETMODULE_ID,
+        EVENT_SUBID_FRAMEWORK_INITIALIZE_GETUI_ID,
+        EVENT_SUBID_TUNE_SERVICE_IND_START,
+        EVENT_SUBID_TUNE_SERVICE_CHANGED_END,
+        EVENT_SUBID_REC_START_NOTIFY,
+        EVENT_SUBID_REC_END_NOTIFY,
+        EVENT_SUBID_ACQUIRE_NOTIFY,
+        EVENT_SUBID_LOCATION_CHANGE,
+        EVENT_SUBID_NOTIFY_MSEXPORT_DEVICE_INSERT,
+        EVENT_SUBID_NOTIFY_MSEXPORT_DEVICE_CHECKMADEDONE,
+        EVENT_SUBID_NOTIFY_MSEXPORT_MEDIA_INSERT,
+        EVENT_SUBID_NOTIFY_MSEXPORT_FDDRIVE_CHANGE
+    }
+
+    /// <summary>
+    /// The modules.
+    /// </summary>
+    public enum MODULE_ID
+    {
+        MODULE_ID_VFTV_PERMANENT,
+        MODULE_ID_MSEXPORT
+    }
+
+    /// <summary>
+    /// The user interfaces.
+    /// </summary>
+    public enum UI_ID
+    {
+        UI_ID_VFTV_INITIALIZE,
+        UI_ID_UICONTENTSEXPLORER
+    }
+
+    /// <summary>
+    /// What an EVENT_APP_AVCEVENT tells of the remote reservation service.
+    /// </summary>
+    public enum EVENT_PARAM_UI_ICOMMAND_CHANGE
+    {
+        EVENT_PARAM_UI_ICOMMAND_GET_SESSION_INFO_CHANGE,
+        EVENT_PARAM_UI_ICOMMAND_GET_SESSION_INFO_RESULT
+    }
+
+    /// <summary>
+    /// The change of an export drive.
+    /// </summary>
+    public enum EVENT_APP_EXPORTER_DEVICECHANGE_TYPE
+    {
+        DEVICEWITH_MSFORMAT_DELETE,
+        CARDREADER_DELETE,
+        CARDREADER_ADD,
+        DEVICEDONE_ADD
+    }
+}
