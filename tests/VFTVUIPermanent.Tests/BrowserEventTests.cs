@@ -65,7 +65,9 @@ namespace VFTVUIPermanent.Tests
             Assert.Equal(4, ThumbnailBuffer.GetBufferKeys().Count);
 
             framework.Send(EVENT_ID.EVENT_APP_SETTING_CHANGE, EVENT_SUBID.NULL, (ulong)ParentalRateSettingValue.PARENTALRATE_VALUE_PREMIUM_FILTERING_ENABLED);
-            Assert.Equal(new List<string> { "/rec/drama/a.mp4", "/rec/anime/d.mp4" }, ThumbnailBuffer.GetBufferKeys());
+            List<string> keys = ThumbnailBuffer.GetBufferKeys();
+            keys.Sort();
+            Assert.Equal(new List<string> { "/rec/anime/d.mp4", "/rec/drama/a.mp4" }, keys);
             framework.Release();
         }
 

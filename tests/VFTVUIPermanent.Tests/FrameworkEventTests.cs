@@ -9,28 +9,23 @@ namespace VFTVUIPermanent.Tests
     public class FrameworkEventTests
     {
         [Fact]
-        public void UserTuneUpdatesEpgThenTellsEvaluationAfterAMinute()
+        public void UserTuneStopsTheAutoUpdateAndTellsEvaluationAfterAMinute()
         {
             Framework framework = Framework.Start();
             DateTime changed = DateTime.MinValue;
-            DateTime notified = DateTime.MinValue;
             Framework.OnMessageLoop(delegate()
             {
+                framework.Send(EVENT_ID.EVENT_APP_DATABASE_EPG_UPDATE, EVENT_SUBID.NULL);
                 framework.Send(EVENT_ID.EVENT_APP_TUNE_SERVICE_IND, EVENT_SUBID.EVENT_SUBID_TUNE_SERVICE_IND_START);
                 framework.Send(EVENT_ID.EVENT_APP_TUNE_SERVICE_CHNAGED, EVENT_SUBID.EVENT_SUBID_TUNE_SERVICE_CHANGED_END);
                 changed = DateTime.Now;
-                Assert.Contains("RecommendedIFWrapper.UpdateEPGData SOURCE_CABLE", Framework.Trace);
-            }, delegate()
-            {
-                if (notified == DateTime.MinValue && Framework.Trace.Contains("VpmIFWrapper.NotifyVPMEPGUpdate False"))
-                {
-                    notified = DateTime.Now;
-                }
-                return notified != DateTime.MinValue;
-            }, 75);
+            });
+            Assert.Equal(2, Framework.CountTrace("RecommendedIFWrapper.UpdateEPGData SOURCE_CABLE"));
+            Assert.True(Framework.WaitFor(delegate() { return Framework.Trace.Contains("VpmIFWrapper.NotifyVPMEPGUpdate False"); }, 75));
+            Assert.InRange((DateTime.Now - changed).TotalSeconds, 59, 70);
             framework.Release();
 
-            Assert.InRange((notified - changed).TotalSeconds, 59, 70);
+            Assert.DoesNotContain("VpmIFWrapper.NotifyVPMEPGUpdate True", Framework.Trace);
         }
 
         [Fact]
@@ -42,9 +37,13 @@ namespace VFTVUIPermanent.Tests
             {
                 framework.Send(EVENT_ID.EVENT_FRAMEWORK_INITIALIZE, EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZEUID_POSTINIT);
                 started = DateTime.Now;
-                File.WriteAllText(Framework.DataPath("Recommended.txt"), string.Empty);
-            }, delegate() { return Framework.Trace.Contains("VpmIFWrapper.UpdateEvaluationStatus"); }, 75);
-            framework.Send(EVENT_ID.EVENT_FRAMEWORK_INITIALIZE, EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_POSTFINI);
+            });
+            File.WriteAllText(Framework.DataPath("Recommended.txt"), string.Empty);
+            Assert.True(Framework.WaitFor(delegate() { return Framework.Trace.Contains("VpmIFWrapper.UpdateEvaluationStatus"); }, 75));
+            Framework.OnMessageLoop(delegate()
+            {
+                framework.Send(EVENT_ID.EVENT_FRAMEWORK_INITIALIZE, EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_POSTFINI);
+            });
             framework.Release();
 
             Assert.InRange((DateTime.Now - started).TotalSeconds, 59, 70);

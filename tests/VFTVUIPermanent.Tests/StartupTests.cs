@@ -9,7 +9,7 @@ namespace VFTVUIPermanent.Tests
         [Fact]
         public void FrameworkStepsAreAnswered()
         {
-            Framework framework = Framework.Start();
+            Framework framework = Framework.Start("Contents.txt", "/rec/a.mp4\ta.png\t0\t0\n");
 
             object[] notify = framework.Received.Find(delegate(object[] e) { return EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_CURRENT_RECIEVENOTIFY.Equals(e[1]); });
             Assert.NotNull(notify);
@@ -26,7 +26,9 @@ namespace VFTVUIPermanent.Tests
             Assert.Equal(ERRORCODE.ERR_OK, framework.Send(EVENT_ID.EVENT_FRAMEWORK_RESERVE, EVENT_SUBID.NULL));
             Assert.Equal(ERRORCODE.ERR_OK, framework.Send(EVENT_ID.EVENT_FRAMEWORK_INITIALIZE, EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_POSTFINI));
             Assert.Equal(ERRORCODE.ERR_OK, framework.Send(EVENT_ID.EVENT_FRAMEWORK_INITIALIZE, EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_RELEASE));
+            System.Threading.Thread.Sleep(6000);
             Assert.DoesNotContain("stop GetThumbNail Exception", Framework.Trace);
+            Assert.DoesNotContain("GetThumbNail start", Framework.Trace);
         }
     }
 }

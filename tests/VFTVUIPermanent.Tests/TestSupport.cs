@@ -23,6 +23,7 @@ namespace VFTVUIPermanent.Tests
         public bool ExplorerLoaded;
 
         private static StringWriter _Trace;
+        private static Control _MessageLoop;
 
         /// <summary>
         /// Clears Data/, starts the trace capture and the module (REG_NOTIFYEVENT), after the files are written.
@@ -112,39 +113,30 @@ namespace VFTVUIPermanent.Tests
         }
 
         /// <summary>
-        /// Runs the action on a thread with a WinForms message loop, until done or the timeout.
+        /// Runs the action on the one thread that runs a WinForms message loop (Mono's WinForms
+        /// runs a message loop on one thread only), and returns.
         /// </summary>
-        public static void OnMessageLoop(Action action, Func<bool> done, int timeoutSeconds)
+        public static void OnMessageLoop(MethodInvoker action)
         {
-            Exception error = null;
-            Thread thread = new Thread(delegate()
+            lock (typeof(Framework))
             {
-                try
+                if (null == _MessageLoop)
                 {
-                    action();
-                    DateTime end = DateTime.Now.AddSeconds(timeoutSeconds);
-                    System.Windows.Forms.Timer poll = new System.Windows.Forms.Timer();
-                    poll.Interval = 200;
-                    poll.Tick += delegate(object sender, EventArgs e)
+                    ManualResetEvent ready = new ManualResetEvent(false);
+                    Thread thread = new Thread(delegate()
                     {
-                        if (done() || DateTime.Now > end)
-                        {
-                            poll.Stop();
-                            Application.ExitThread();
-                        }
-                    };
-                    poll.Start();
-                    Application.Run();
+                        _MessageLoop = new Control();
+                        IntPtr handle = _MessageLoop.Handle;
+                        ready.Set();
+                        Application.Run();
+                    });
+                    thread.IsBackground = true;
+                    thread.SetApartmentState(ApartmentState.STA);
+                    thread.Start();
+                    ready.WaitOne();
                 }
-                catch (Exception ex)
-                {
-                    error = ex;
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            Assert.Null(error);
+            }
+            _MessageLoop.Invoke(action);
         }
 
         /// <summary>
