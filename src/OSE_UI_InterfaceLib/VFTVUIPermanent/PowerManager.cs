@@ -4,7 +4,6 @@ using System.Security.Permissions;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
-
 namespace Sony.VFTV.UI.VFTVUIPermanent
 {
     /// <summary>
