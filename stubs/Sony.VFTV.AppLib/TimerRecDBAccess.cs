@@ -21,12 +21,22 @@ namespace Sony.VFTV.AppLib
         private static object _Lock = new object();
 
         /// <summary>
-        /// The reservations that meet every condition.
+        /// The reservations that meet every condition; E_FAILED when the store can't be read.
         /// </summary>
         public ERRORCODE GetTimerRecList(Collection<SEARCHItem> conditions, object sort, out TimerRecItem[] items)
         {
             List<TimerRecItem> list = new List<TimerRecItem>();
-            foreach (TimerRecItem item in Read())
+            List<TimerRecItem> stored;
+            try
+            {
+                stored = Read();
+            }
+            catch (Exception)
+            {
+                items = null;
+                return ERRORCODE.E_FAILED;
+            }
+            foreach (TimerRecItem item in stored)
             {
                 bool match = true;
                 if (null != conditions)

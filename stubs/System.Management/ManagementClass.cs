@@ -11,7 +11,7 @@ namespace System.Management
     /// <summary>
     /// A WMI class.
     /// </summary>
-    public class ManagementClass
+    public class ManagementClass : IDisposable
     {
         private string _Path;
 
@@ -56,12 +56,19 @@ namespace System.Management
             }
             return new ManagementObjectCollection(objects);
         }
+
+        /// <summary>
+        /// Releases the class (nothing is held here).
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 
     /// <summary>
     /// The instances of a WMI class.
     /// </summary>
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private List<ManagementObject> _Objects;
 
@@ -76,6 +83,13 @@ namespace System.Management
         public IEnumerator GetEnumerator()
         {
             return _Objects.GetEnumerator();
+        }
+
+        /// <summary>
+        /// Releases the instances (nothing is held here).
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using Sony.VFTV.Common;
@@ -10,6 +11,7 @@ namespace VFTVUIPermanent.Tests
     public class RemoteReservationTests
     {
         private static readonly DateTime Start = DateTime.Today.AddDays(1).AddHours(21);
+        private static int _Port;
 
         private static string Reservation(string id, int status, string platform, string service, string eventId)
         {
@@ -34,6 +36,7 @@ namespace VFTVUIPermanent.Tests
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
+            _Port = port;
             string settings = "[iCommand]\nServerUrl=http://127.0.0.1:" + port + "/iCommand\nRemoteCommandTaskRun=1\nUid=taro\nUPwd=" + password
                 + "\nEnv=0\nInterVal=3600\nChannelSet=1/1024/NHK|2/101/BS1\nQuality=1\nAutoDeleteMode=7\nLastConnectSuccessTime=" + DateTime.Now.AddHours(-1)
                 + "\nEntryList=<root>" + EntryItem(555, 1, "1024") + EntryItem(556, 2, "1024") + "</root>\n";
@@ -54,6 +57,24 @@ namespace VFTVUIPermanent.Tests
         {
             framework.Send(EVENT_ID.EVENT_FRAMEWORK_RESERVE, EVENT_SUBID.NULL);
             Assert.True(Framework.WaitFor(delegate() { return Framework.CountTrace("ConnectionFinished Start!") >= syncs; }, 60));
+        }
+
+        /// <summary>
+        /// The server again on the same port, after a stop, with the pending requests of Data/Reservations.xml.
+        /// </summary>
+        private static TVOukokuServer Restart()
+        {
+            TVOukokuServer server = new TVOukokuServer(_Port, "taro", "secret", Framework.DataPath("Reservations.xml"));
+            server.Start();
+            return server;
+        }
+
+        private static void SessionResult(Framework framework)
+        {
+            framework.Send(EVENT_ID.EVENT_APP_AVCEVENT, EVENT_SUBID.NULL, null, null,
+                new object[] { EVENT_PARAM_UI_ICOMMAND_CHANGE.EVENT_PARAM_UI_ICOMMAND_GET_SESSION_INFO_CHANGE, "0" });
+            framework.Send(EVENT_ID.EVENT_APP_AVCEVENT, EVENT_SUBID.NULL, null, null,
+                new object[] { EVENT_PARAM_UI_ICOMMAND_CHANGE.EVENT_PARAM_UI_ICOMMAND_GET_SESSION_INFO_RESULT, null });
         }
 
         [Fact]
@@ -137,16 +158,46 @@ namespace VFTVUIPermanent.Tests
             framework.Send(EVENT_ID.EVENT_FRAMEWORK_RESERVE, EVENT_SUBID.NULL);
             Assert.False(Framework.WaitFor(delegate() { return Framework.CountTrace("ConnectionFinished Start!") == 2; }, 3));
 
-            framework.Send(EVENT_ID.EVENT_APP_AVCEVENT, EVENT_SUBID.NULL, null, null,
-                new object[] { EVENT_PARAM_UI_ICOMMAND_CHANGE.EVENT_PARAM_UI_ICOMMAND_GET_SESSION_INFO_CHANGE, "0" });
-            framework.Send(EVENT_ID.EVENT_APP_AVCEVENT, EVENT_SUBID.NULL, null, null,
-                new object[] { EVENT_PARAM_UI_ICOMMAND_CHANGE.EVENT_PARAM_UI_ICOMMAND_GET_SESSION_INFO_RESULT, null });
+            SessionResult(framework);
             Tick(framework, 2);
             framework.Release();
             server.Stop();
 
             Assert.Contains("iCommand----------LastCommunicationTime and NextCommunicationTime are", Framework.Trace);
             Assert.Equal(2, Framework.CountTrace("SyncServerSetting is Start!"));
+        }
+    
+        [Fact]
+        public void UnreadableStoreDeletesNothingOnTheServer()
+        {
+            TVOukokuServer server;
+            Framework framework = StartSync("secret", out server);
+            server.Stop();
+            File.WriteAllText(Framework.DataPath("Reservations.xml"), "<reservations/>");
+            File.WriteAllText(Framework.DataPath("TimerRec.txt"), "x\tE_EVENT\tTERA\t1024\t50\t\t\t\t\t\t\n");
+            server = Restart();
+            Tick(framework, 1);
+            framework.Release();
+            server.Stop();
+
+            Assert.DoesNotContain(server.PushedReservations, delegate(string pushed) { return pushed.StartsWith("555\t"); });
+            Assert.Contains("RemoteID=\"555\"", Framework.ReadData("SystemSetting.ini"));
+        }
+
+        [Fact]
+        public void RecordingFinishedWhileOfflineIsReportedLater()
+        {
+            TVOukokuServer server;
+            Framework framework = StartSync("secret", out server);
+            server.Stop();
+            Tick(framework, 1);
+            server = Restart();
+            SessionResult(framework);
+            Tick(framework, 2);
+            framework.Release();
+            server.Stop();
+
+            Assert.Contains("556\t4\t0\t", server.PushedReservations);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Threading;
 using Sony.VFTV;
@@ -335,6 +336,8 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                     macAddress = mo["MacAddress"].ToString();
                 }
             }
+            moc.Dispose();
+            mc.Dispose();
 
             return macAddress;
         }
@@ -507,7 +510,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             {
                 try
                 {
-                    _LastConnectSuccessTime = Convert.ToDateTime(lastConnectSuccessTime);
+                    _LastConnectSuccessTime = Convert.ToDateTime(lastConnectSuccessTime, CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
@@ -641,9 +644,10 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
             //past data
             //サーバとやり取りする
+            EnumIRCResult completedResult = EnumIRCResult.IRC_FATAL_ERROR;
             try
             {
-                result = RecCompletedNotice();
+                result = completedResult = RecCompletedNotice();
             }
             catch (Exception ex)
             {
@@ -703,12 +707,16 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
             ReleaseTrace.Output("iCommand----------RecReservedNotice is Finished!");
             
-            //通信成功時刻を記録する
+            //通信成功時刻を記録する（録画結果を通知できなかった時は、次回に通知するため記録しない）
+            if (completedResult != EnumIRCResult.IRC_SUCCEED)
+            {
+                return;
+            }
             _LastConnectSuccessTime = DateTime.Now;
             try
             {
                 SettingManager.SystemSettingInstance.SetSystemSetting("iCommand", "LastConnectSuccessTime",
-                    _LastConnectSuccessTime.ToString());
+                    _LastConnectSuccessTime.ToString("o"));
             }
             catch (Exception ex)
             {
@@ -1250,6 +1258,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 if (result == EnumIRCResult.IRC_ERROR_INTERNET)
                 {
                     ReleaseTrace.Output("iCommand----------ParseHistoryItem function, PushCompleteNoticeToServer error!");
+                    return result;
                 }
                 ReleaseTrace.Output("iCommand----------ParseHistoryItem function finished!");
             }
@@ -1380,12 +1389,12 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             searchDateItems.Add(searchItem);
 
             ERRORCODE error = _timerRecDBAccess.GetTimerRecList(searchDateItems, null, out reservationList);
-            for (int i = 0; i < _EntryList.Count; i++)
-            {
-                _EntryList[i].Syncflg = false;
-            }
             if (error == ERRORCODE.ERR_OK && reservationList != null)
             {
+                for (int i = 0; i < _EntryList.Count; i++)
+                {
+                    _EntryList[i].Syncflg = false;
+                }
                 ReleaseTrace.Output("iCommand----------GetLocalReservation GetTimerRecList is success!");
                 if (reservationList.Length != 0)
                 {
