@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using Sony.VFTV.UI.VFTVUIInterfaceManager;
 using Sony.VFTV.UI.VFTVUIPermanent;
@@ -49,8 +50,8 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
                 entryItem.LocalResID  = Convert.ToUInt64(node.Attributes.GetNamedItem(LOCAL_ID).InnerText);
                 entryItem.RemoteResID = Convert.ToUInt64(node.Attributes.GetNamedItem(REMOTE_ID).InnerText);
-                entryItem.StartTime   = Convert.ToDateTime(node.Attributes.GetNamedItem(START_TIME).InnerText);
-                entryItem.EndTime     = Convert.ToDateTime(node.Attributes.GetNamedItem(END_TIME).InnerText);
+                entryItem.StartTime   = Convert.ToDateTime(node.Attributes.GetNamedItem(START_TIME).InnerText, CultureInfo.InvariantCulture);
+                entryItem.EndTime     = Convert.ToDateTime(node.Attributes.GetNamedItem(END_TIME).InnerText, CultureInfo.InvariantCulture);
                 entryItem.ServiceName = node.Attributes.GetNamedItem(SERVICE_NAME).InnerText;
                 entryItem.ServiceID   = node.Attributes.GetNamedItem(SERVICE_ID).InnerText;
                 entryItem.Syncflg     = Convert.ToBoolean(node.Attributes.GetNamedItem(SYNCFLG).InnerText);
@@ -98,12 +99,12 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
                 //StartTimeプロパティを作成
                 XmlNode startTimeNode = xmlDoc.CreateNode(XmlNodeType.Attribute, START_TIME, String.Empty);
-                startTimeNode.Value = entryItem.StartTime.ToString();
+                startTimeNode.Value = entryItem.StartTime.ToString("o");
                 itemNode.Attributes.SetNamedItem(startTimeNode);
 
                 //EndTimeプロパティを作成
                 XmlNode endTimeNode = xmlDoc.CreateNode(XmlNodeType.Attribute, END_TIME, String.Empty);
-                endTimeNode.Value = entryItem.EndTime.ToString();
+                endTimeNode.Value = entryItem.EndTime.ToString("o");
                 itemNode.Attributes.SetNamedItem(endTimeNode);
 
                 //ServiceNameプロパティを作成
@@ -128,10 +129,10 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
                 //rootノードにitemノードを追加
                 xmlNode.AppendChild(itemNode);
-
-                //xmlドキュメントにrootノード追加
-                xmlDoc.AppendChild(xmlNode);
             }
+
+            //xmlドキュメントにrootノード追加
+            xmlDoc.AppendChild(xmlNode);
 
             //xml文書を返す
             entryListXml = xmlDoc.OuterXml;
