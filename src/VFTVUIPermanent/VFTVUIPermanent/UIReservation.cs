@@ -338,6 +338,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             catch (Exception ex)
             {
                 ReleaseTrace.Output("AutoReservation--->Dispose" + ex.ToString());
+                IsRunning = false;
             }
 
             #endregion
@@ -943,6 +944,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             catch (Exception ex)
             {
                 ReleaseTrace.Output("AutoReservation--->Dispose" + ex.ToString());
+                IsRunning = false;
             }
 
             #endregion
