@@ -23,6 +23,7 @@ namespace VFTVUIPermanent.Tests
         public bool ExplorerLoaded;
 
         private static StringWriter _Trace;
+        private static TextWriter _SyncTrace;
         private static Control _MessageLoop;
 
         /// <summary>
@@ -36,7 +37,8 @@ namespace VFTVUIPermanent.Tests
                 File.WriteAllText(DataPath(files[i]), files[i + 1], Encoding.UTF8);
             }
             _Trace = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(_Trace));
+            _SyncTrace = TextWriter.Synchronized(_Trace);
+            Console.SetOut(_SyncTrace);
             Framework framework = new Framework();
             framework.Module = new GroupManager();
             framework.Module.SendMsgEvent += new SendMsgEventHandler(framework.Handler);
@@ -67,7 +69,8 @@ namespace VFTVUIPermanent.Tests
 
         public static string Trace
         {
-            get { return _Trace.ToString(); }
+            // the synchronized writer's methods lock the writer itself: read under the same lock
+            get { lock (_SyncTrace) { return _Trace.ToString(); } }
         }
 
         public static int CountTrace(string text)
