@@ -166,7 +166,7 @@ namespace VFTVUIPermanent.Tests
             Assert.Contains("iCommand----------LastCommunicationTime and NextCommunicationTime are", Framework.Trace);
             Assert.Equal(2, Framework.CountTrace("SyncServerSetting is Start!"));
         }
-    
+
         [Fact]
         public void UnreadableStoreDeletesNothingOnTheServer()
         {
