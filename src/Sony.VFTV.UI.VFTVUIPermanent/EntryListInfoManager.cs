@@ -9,7 +9,7 @@ using Sony.VFTV.UI.VFTVUIPermanent;
 namespace Sony.VFTV.UI.VFTVUIPermanent
 {
     /// <summary>
-    /// EntryListInfoManger
+    /// EntryListInfoManager
     /// </summary>
     internal class EntryListInfoManager
     {
