@@ -13,9 +13,9 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
     {
 
         #region const
-        private const int ONESECOND  = 60;
-        private const int TWOSECOND  = 120;
-        private const int THREESECOND  = 180;
+        private const int ONEMINUTE  = 60;
+        private const int TWOMINUTES  = 120;
+        private const int THREEMINUTES  = 180;
         private const int THOUSAND = 1000;
         #endregion
 

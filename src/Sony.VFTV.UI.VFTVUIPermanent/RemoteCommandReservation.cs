@@ -28,12 +28,12 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
     {
         #region const variable
 
-        private const int ONESECOND = 60;
-        private const int TWOSECOND = 120;
-        private const int THREESECOND = 180;
+        private const int ONEMINUTE = 60;
+        private const int TWOMINUTES = 120;
+        private const int THREEMINUTES = 180;
         private const int THOUSAND = 1000;
 
-        private const string LOT_STRING_PULL_SETTING = "[予約同期：リモート設定の取得]";
+        private const string LOG_STRING_PULL_SETTING = "[予約同期：リモート設定の取得]";
         private const string LOG_STRING_PULL_REMOTE_RESERVATION = "[予約同期：リモート予約の取得]";
         private const string LOG_STRING_PUSH_REMOTE_RESERVATION_RESPONSE = "[予約同期：リモート予約の結果通知]";
         private const string LOG_STRING_PUSH_RECORDED_RESERVATION = "[予約同期：予約録画の結果通知]";
@@ -60,7 +60,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
         private CommonInfoStruct _CommonInfo;
         private SettingInfoStruct _SettingInfo;
-        private Dictionary<string, string> _SpecialCharDir = new Dictionary<string, string>();
+        private Dictionary<string, string> _SpecialCharDic = new Dictionary<string, string>();
         private TimerCallback _TimerCallBack;
         [DllImport("kernel32.dll")]
         private static extern bool IsSystemResumeAutomatic();
@@ -133,13 +133,13 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             double sleepSeconds = 0;
             remainSeconds = GetRemainSeconds();
 
-            if (remainSeconds > THREESECOND)
+            if (remainSeconds > THREEMINUTES)
             {
-                sleepSeconds = remainSeconds - TWOSECOND;
+                sleepSeconds = remainSeconds - TWOMINUTES;
             }
             else
             {
-                sleepSeconds = ONESECOND;
+                sleepSeconds = ONEMINUTE;
             }
             ReleaseTrace.Output("iCommand----------SetWaitableInfo sleepSeconds is {0}", sleepSeconds.ToString());
             _AppPowerManager.SetResumeTimer(PowerMngID.PMID_ICOMMAND, _TimerCallBack, DateTime.Now.AddSeconds(sleepSeconds));
@@ -434,15 +434,15 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 {
                     ReleaseTrace.Output("iCommand----------GetSystemSetting CHANNEL_SET success, value = {0}", outStationList);
                     string[] channelList = outStationList.Split('|');
-                    StationNodeStruct stattionNode = new StationNodeStruct();
+                    StationNodeStruct stationNode = new StationNodeStruct();
                     for (int i = 0; i < channelList.Length; i++)
                     {
                         string[] channelInfo = channelList[i].Split('/');
-                        stattionNode.PlatformId = channelInfo[0];
-                        stattionNode.ServiceID = channelInfo[1];
-                        stattionNode.Name = channelInfo[2];
+                        stationNode.PlatformId = channelInfo[0];
+                        stationNode.ServiceID = channelInfo[1];
+                        stationNode.Name = channelInfo[2];
 
-                        stationStructList.Add(stattionNode);
+                        stationStructList.Add(stationNode);
                     }
                 }
                 catch (Exception ex)
@@ -618,7 +618,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             catch (Exception ex)
             {
                 ReleaseTrace.Output("iCommand----------SyncServerSetting error, error info : {0}", ex.ToString());
-                HistoryManager.WriteLog(_LogStringDic[0] + LOT_STRING_PULL_SETTING);
+                HistoryManager.WriteLog(_LogStringDic[0] + LOG_STRING_PULL_SETTING);
             }
             if (result != EnumIRCResult.IRC_SUCCEED)
             {
@@ -796,9 +796,9 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             HttpsConnectionManager.PullSettingHttpsRequest(settingRequest);
 
             //push server setting
-            CreateSynchronizationRequest ResultNotiRequest = new CreateSynchronizationRequest();
-            ResultNotiRequest.Create_PushSettingRequest_XmlNode(_CommonInfo, _SettingInfo);
-            HttpsConnectionManager.PushSettingHttpsRequest(ResultNotiRequest);
+            CreateSynchronizationRequest resultNoticeRequest = new CreateSynchronizationRequest();
+            resultNoticeRequest.Create_PushSettingRequest_XmlNode(_CommonInfo, _SettingInfo);
+            HttpsConnectionManager.PushSettingHttpsRequest(resultNoticeRequest);
             return EnumIRCResult.IRC_SUCCEED;
         }
         //=====================
@@ -908,14 +908,14 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
         {
             ReleaseTrace.Output("iCommand----------ServerReqToVz is Start!");
             //サーバ問合せ
-            ReservationsResponseStruct rusultResponse = new ReservationsResponseStruct();
+            ReservationsResponseStruct resultResponse = new ReservationsResponseStruct();
 
             //リモート予約リスト問合せ
-            EnumIRCResult result = GetServerRequest(out rusultResponse);
+            EnumIRCResult result = GetServerRequest(out resultResponse);
 
             try
             {
-                HistoryManager.WriteLog(_LogStringDic[(int)rusultResponse.Result.Code] + LOG_STRING_PULL_REMOTE_RESERVATION);
+                HistoryManager.WriteLog(_LogStringDic[(int)resultResponse.Result.Code] + LOG_STRING_PULL_REMOTE_RESERVATION);
             }
             catch (Exception ex)
             {
@@ -927,10 +927,10 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 return result;
             }
             ReleaseTrace.Output("iCommand----------GetServerRequest function success!");
-            if (200 == (int)rusultResponse.Result.Code && rusultResponse.Reservations != null)
+            if (200 == (int)resultResponse.Result.Code && resultResponse.Reservations != null)
             {
                 //ローカルマシンで予約を登録する
-                ResultNoticeToServer(rusultResponse);
+                ResultNoticeToServer(resultResponse);
                 ReleaseTrace.Output("iCommand----------ResultNoticeToServer is finished!");
 
             }
@@ -1160,7 +1160,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             ReleaseTrace.Output("iCommand----------GetCanceledReservation is start!");
             ReservationInfoStruct reservationInfo = new ReservationInfoStruct();
             reservationInfo.ID = (Int64)remoteResID;
-            reservationInfo.Origin = GetReservationOrigion((RecType)Convert.ToInt32(origin));
+            reservationInfo.Origin = GetReservationOrigin((RecType)Convert.ToInt32(origin));
             reservationInfo.Status = (int)PushEntryStatus.Del_Complete;
             ReleaseTrace.Output("iCommand----------cancel reservation ID={0}, Status={1}, origion={2}", reservationInfo.ID, reservationInfo.Status, reservationInfo.Origin);
             ReleaseTrace.Output("iCommand----------GetCanceledReservation is finished!");
@@ -1528,7 +1528,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                     //status record_reservation
                     allRecord.Status = (int)PushEntryStatus.Add_Complete;
                     //origin type
-                    allRecord.Origin = GetReservationOrigion(recItem.entry.recType);
+                    allRecord.Origin = GetReservationOrigin(recItem.entry.recType);
 
                     allRecord.Schedule = CreateScheduleNode(recItem);
 
@@ -1641,11 +1641,11 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
         string ConvertSpecialCharactor(string specialChar)
         {
             string returnChar = specialChar;
-            if (_SpecialCharDir.Count != 0)
+            if (_SpecialCharDic.Count != 0)
             {
-                foreach (string key in _SpecialCharDir.Keys)
+                foreach (string key in _SpecialCharDic.Keys)
                 {
-                    returnChar = returnChar.Replace(key, _SpecialCharDir[key]);
+                    returnChar = returnChar.Replace(key, _SpecialCharDic[key]);
                 }
             }
             return returnChar;
@@ -1678,124 +1678,124 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
         void InitSpecialDictionary()
         {
             char keyChar = '\uE0F5';
-            _SpecialCharDir.Add(keyChar.ToString(), "10");
+            _SpecialCharDic.Add(keyChar.ToString(), "10");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "11");
+            _SpecialCharDic.Add(keyChar.ToString(), "11");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "12");
+            _SpecialCharDic.Add(keyChar.ToString(), "12");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[HV]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[HV]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[SD]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[SD]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[P]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[P]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[W]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[W]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[MV]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[MV]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[手]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[手]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[字]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[字]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[双]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[双]");
 
             keyChar = '\uE180';
-            _SpecialCharDir.Add(keyChar.ToString(), "[デ]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[デ]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[S]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[S]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[二]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[二]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[多]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[多]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[解]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[解]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[SS]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[SS]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[B]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[B]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[N]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[N]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[??]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[??]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[??]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[??]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[天]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[天]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[交]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[交]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[映]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[映]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[無]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[無]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[料]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[料]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[鍵]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[鍵]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[前]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[前]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[後]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[後]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[再]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[再]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[新]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[新]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[初]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[初]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[終]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[終]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[生]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[生]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[販]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[販]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[声]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[声]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[吹]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[吹]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "[PPV]");
+            _SpecialCharDic.Add(keyChar.ToString(), "[PPV]");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "(秘)");
+            _SpecialCharDic.Add(keyChar.ToString(), "(秘)");
 
             keyChar++;
-            _SpecialCharDir.Add(keyChar.ToString(), "他");
+            _SpecialCharDic.Add(keyChar.ToString(), "他");
         }
         //=====================
         /// <summary>
@@ -1867,7 +1867,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 {
                     ReleaseTrace.Output("iCommand----------HistoryManager.WriteLog LOG_STRING_RESERVATION_UPDATE error, error info: {0}", ex.ToString());
                 }
-                ReleaseTrace.Output("iCommand----------SyncLocalRec rusultResponse.Result.Code = {0}", resultResponse.Result.Code);
+                ReleaseTrace.Output("iCommand----------SyncLocalRec resultResponse.Result.Code = {0}", resultResponse.Result.Code);
                 ReleaseTrace.Output("iCommand----------SyncLocalRec ResultCode.E_OK = {0}", ResultCode.E_OK);
                 if (200 == (int)resultResponse.Result.Code)
                 {
@@ -1912,7 +1912,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
         //=====================
         /// <summary>
-        /// reservationOrigion order from loacl
+        /// reservationOrigin order from loacl
         /// </summary>
         ///<param name="recType">
         /// local rec type
@@ -1921,7 +1921,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
         /// int
         ///</returns>
         //=====================
-        int GetReservationOrigion(RecType recType)
+        int GetReservationOrigin(RecType recType)
         {
             int result = 0;
             switch (recType)
@@ -2045,7 +2045,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
         {
             ushort serviceID = 0;
             ushort eventID = 0;
-            TunerSource mediaTye = 0;
+            TunerSource mediaType = 0;
 
             if (reservation.Schedule.HasValue)
             {
@@ -2070,16 +2070,16 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 switch (reservation.Schedule.Value.Station.PlatformId)
                 {
                     case "1":
-                        mediaTye = TunerSource.TERA;
+                        mediaType = TunerSource.TERA;
                         break;
                     case "2":
-                        mediaTye = TunerSource.BS;
+                        mediaType = TunerSource.BS;
                         break;
                     case "3":
-                        mediaTye = TunerSource.CS;
+                        mediaType = TunerSource.CS;
                         break;
                     default:
-                        mediaTye = TunerSource.TERA;
+                        mediaType = TunerSource.TERA;
                         break;
                 }
             }
@@ -2091,7 +2091,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             DetailProgramItem result = null;
             try
             {
-                result = IFWrapperManager.IFWrapperManagerInstance.DetailIFWrapperInstance.GetDetailEPGData(mediaTye, serviceID, eventID, 
+                result = IFWrapperManager.IFWrapperManagerInstance.DetailIFWrapperInstance.GetDetailEPGData(mediaType, serviceID, eventID, 
                     UIMode.DIRECT__TUNE);
             }
             catch(Exception ex)
@@ -2125,7 +2125,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 title.Append(reservation.Schedule.Value.StartTime.ToString("HHmm"));
                 recEntry.title = title.ToString();
                 recEntry.serviceID = serviceID;
-                recEntry.broadcast = mediaTye;
+                recEntry.broadcast = mediaType;
                 recEntry.repetitionType = 0;
                 ScheduleNodeStruct schedule = reservation.Schedule.Value;
                 schedule.Program.Title = recEntry.title;
@@ -2160,7 +2160,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             else//in_time
             {
                 recEntry.recType = RecType.E_EVENT;
-                recEntry.broadcast = mediaTye;
+                recEntry.broadcast = mediaType;
                 recEntry.serviceID = serviceID;
                 recEntry.eventID = eventID;
                 recEntry.title = (!string.IsNullOrEmpty(result.Title)) ? result.Title : reservation.Schedule.Value.Program.Title;
