@@ -1,5 +1,3 @@
-using Sony.VFTV.AppLib.Utility;
-
 namespace Sony.VFTV.UI.VFTVUIInterfaceManager
 {
     /// <summary>
@@ -60,14 +58,6 @@ namespace Sony.VFTV.UI.VFTVUIInterfaceManager
         public DetailIFWrapper DetailIFWrapperInstance
         {
             get { return _DetailIFWrapperInstance; }
-        }
-
-        /// <summary>
-        /// The system settings.
-        /// </summary>
-        public SettingManager SettingManagerIFWrapperInstance
-        {
-            get { return SettingManager.SystemSettingInstance; }
         }
     }
 }

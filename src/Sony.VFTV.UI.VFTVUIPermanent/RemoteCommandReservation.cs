@@ -177,7 +177,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             {
                 string result = string.Empty;
                 EntryListInfoManager.SetEntryList(ref _EntryList, ref result);
-                SettingManager.SystemSettingInstance.SetSystemSetting("iCommand", "EntryList", result.ToString());
+                SettingManager.SystemSettingInstance.SetSystemSetting("iCommand", "EntryList", result);
             }
             catch (Exception ex)
             {
@@ -250,7 +250,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             if (ERRORCODE.ERR_OK == syncCheckResult && !string.IsNullOrEmpty(outVal))
             {
                 //リモート設定の「連携機能有効／無効」のFlagを設定する
-                _RemoteCommandTaskRun = outVal.ToString();
+                _RemoteCommandTaskRun = outVal;
             }
             else
             {
@@ -760,7 +760,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 ParseSynchronizationResponse response = new ParseSynchronizationResponse();
                 response.LoadXml(recData);
                 ReservationsResponseStruct resultResponse = response.Parse_PullReservationsResponse_XmlNode();
-                if (200 == (int)resultResponse.Result.Code)
+                if (ResultCode.E_OK == resultResponse.Result.Code)
                 {
                     int entryIndex = -1;
                     for (int i = 0; i < resultResponse.Reservations.Length; i++)
@@ -927,7 +927,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 return result;
             }
             ReleaseTrace.Output("iCommand----------GetServerRequest function success!");
-            if (200 == (int)resultResponse.Result.Code && resultResponse.Reservations != null)
+            if (ResultCode.E_OK == resultResponse.Result.Code && resultResponse.Reservations != null)
             {
                 //ローカルマシンで予約を登録する
                 ResultNoticeToServer(resultResponse);
@@ -960,8 +960,6 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             }
             ParseSynchronizationResponse response = new ParseSynchronizationResponse();
             response.LoadXml(resData);
-            reservationsResponseStruct = new ReservationsResponseStruct();
-
             reservationsResponseStruct = response.Parse_PullReservationsResponse_XmlNode();
             return EnumIRCResult.IRC_SUCCEED;
         }
@@ -997,7 +995,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                         else
                         {
                             ReleaseTrace.Output("iCommand----------CancelTimerRec false!");
-                            resultEntryData.Reservations[i].ErrorCode = (int)GetMessageID(error);
+                            resultEntryData.Reservations[i].ErrorCode = GetMessageID(error);
                             resultEntryData.Reservations[i].Status = (int)PushEntryStatus.Del_Error;
                         }
                         break;
@@ -1064,16 +1062,14 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 else
                 {
                     ReleaseTrace.Output("iCommand----------RegistTimerRec reservation is false, error info : {0}", error);
-                    int messageId = (int)GetMessageID(error);
-                    entryData.ErrorCode = messageId;
+                    entryData.ErrorCode = GetMessageID(error);
                     entryData.Status = (int)PushEntryStatus.Add_Error;
                 }
             }
             else
             {
                 ReleaseTrace.Output("iCommand----------IsChannelChecked is false!");
-                int messageID = (int)GetMessageID(unchecked((ERRORCODE)(-2130575046)));
-                entryData.ErrorCode = messageID;
+                entryData.ErrorCode = GetMessageID(unchecked((ERRORCODE)(-2130575046)));
                 entryData.Status = (int)PushEntryStatus.Add_Error;
                 ReleaseTrace.Output("iCommand----------Regist timer reservation error, the reservation's channel is not checked!");
             }
@@ -1253,8 +1249,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
             if (reservationList.Count != 0)
             {
-                EnumIRCResult result = EnumIRCResult.IRC_SUCCEED;
-                result = PushCompleteNoticeToServer(reservationList);
+                EnumIRCResult result = PushCompleteNoticeToServer(reservationList);
                 if (result == EnumIRCResult.IRC_ERROR_INTERNET)
                 {
                     ReleaseTrace.Output("iCommand----------ParseHistoryItem function, PushCompleteNoticeToServer error!");
@@ -1300,7 +1295,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             {
                 ReleaseTrace.Output("iCommand----------HistoryManager.WriteLog LOG_STRING_PUSH_REMOTE_RESERVATION_RESPONSE error, error info: {0}", ex.ToString());
             }
-            if (200 == (int)resultResponse.Result.Code)
+            if (ResultCode.E_OK == resultResponse.Result.Code)
             {
                 int entryIndex = -1;
                 for (int i = 0; i < resultResponse.Reservations.Length; i++)
@@ -1454,7 +1449,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             bool result = false;
             ChannelItemList list;
 
-            if (!(oldRecEntry.StartTime).ToString().Equals(newRecEntry.entry.startDateTime.ToString())
+            if (!oldRecEntry.StartTime.ToString().Equals(newRecEntry.entry.startDateTime.ToString())
                 || !oldRecEntry.EndTime.ToString().Equals(newRecEntry.entry.endDateTime.ToString()) 
                 )
             {
@@ -1520,7 +1515,6 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 int seed = 0;
                 foreach (TimerRecItem item in recList)
                 {
-                    TimerRecItem recItem = item;
                     ReservationInfoStruct allRecord = new ReservationInfoStruct();
 
                     seed++;
@@ -1528,9 +1522,9 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                     //status record_reservation
                     allRecord.Status = (int)PushEntryStatus.Add_Complete;
                     //origin type
-                    allRecord.Origin = GetReservationOrigin(recItem.entry.recType);
+                    allRecord.Origin = GetReservationOrigin(item.entry.recType);
 
-                    allRecord.Schedule = CreateScheduleNode(recItem);
+                    allRecord.Schedule = CreateScheduleNode(item);
 
                     recStruct.Add(allRecord);
                     ReleaseTrace.Output("iCommand----------CreateSyncInfo reservation ID={0}, status={1}, origion={2}", allRecord.ID, allRecord.Status, allRecord.Origin);
@@ -1869,7 +1863,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 }
                 ReleaseTrace.Output("iCommand----------SyncLocalRec resultResponse.Result.Code = {0}", resultResponse.Result.Code);
                 ReleaseTrace.Output("iCommand----------SyncLocalRec ResultCode.E_OK = {0}", ResultCode.E_OK);
-                if (200 == (int)resultResponse.Result.Code)
+                if (ResultCode.E_OK == resultResponse.Result.Code)
                 {
                     int entryListIndex = -1;
                     foreach (ReservationInfoStruct localRecord in resultResponse.Reservations)
@@ -1971,11 +1965,11 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                     messageId = (int)EnumReservationErrorType.ErrorType_TIMECONFLICT;
                     break;
                 //録画容量不足の場合、失敗要因：通知
-                case unchecked((ERRORCODE)(-2130575062)):
+                case ERRORCODE.E_APP_FULL_RESERVE_CAPACITY:
                     messageId = (int)EnumReservationErrorType.ErrorType_CAPACITY;
                     break;
                 //最大予約本数エラー  （PAT予約時）の場合、失敗要因：通知
-                case unchecked((ERRORCODE)(-2130575056)):
+                case ERRORCODE.E_APP_TIMER_FULL_COUNT:
                     messageId = (int)EnumReservationErrorType.ErrorType_RESERVATIONCONFLICT;
                     break;
                 //録画ストリーム数制限（１）  （PAT予約時）の場合、失敗要因：通知
@@ -2134,10 +2128,8 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 reservation.Schedule = schedule;
                 reservation.Origin = (int)EnumReservationOriginType.ReservationOriginType_TIME;
                 //タイマー予約の自動削除有無  有の場合、日数
-                TimeSpan autoDeleteSpan = GetAutoDeleteModeInfo();
-                recEntry.retentionPeriod = autoDeleteSpan;
+                recEntry.retentionPeriod = GetAutoDeleteModeInfo();
                 recEntry.qualityMode = GetQualityMode();
-                var settingManagerWrapper = IFWrapperManager.IFWrapperManagerInstance.SettingManagerIFWrapperInstance;
                 recEntry.onlyQVGA = false;
                 recEntry.autoDelType = ContentAutoDelType.E_HDDAUTO;
                 //录像模式
@@ -2165,8 +2157,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 recEntry.eventID = eventID;
                 recEntry.title = (!string.IsNullOrEmpty(result.Title)) ? result.Title : reservation.Schedule.Value.Program.Title;
                 //自動削除有無  有の場合、日数
-                TimeSpan autoDeleteSpan = GetAutoDeleteModeInfo();
-                recEntry.retentionPeriod = autoDeleteSpan;
+                recEntry.retentionPeriod = GetAutoDeleteModeInfo();
                 recEntry.qualityMode = GetQualityMode();
                 recEntry.onlyQVGA = false;
                 recEntry.autoDelType = ContentAutoDelType.E_HDDAUTO;
@@ -2174,8 +2165,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 try
                 {
                     error = IFWrapperManager.IFWrapperManagerInstance.ReservationIFWrapperInstance.RegistTimerRec(true, recEntry, out recID);
-                    int iErr = (int)error;
-                    if (iErr == -2130575049)
+                    if (-2130575049 == (int)error)
                     {
                         recEntry.qualityMode = QualityMode.SD_AUTOPAT_MODE;
                         error = IFWrapperManager.IFWrapperManagerInstance.ReservationIFWrapperInstance.RegistTimerRec(true, recEntry, out recID);
@@ -2244,7 +2234,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             QualityMode qualityMode = QualityMode.SD_AUTOPAT_MODE;
             if (IFWrapperManager.IFWrapperManagerInstance.AVCIFWrapperInstance.IsAVCRecSupported() == ERRORCODE.ERR_OK)
             {
-                MyQualityMode recmod = (MyQualityMode)(int)_SettingInfo.Recording.QualityId;
+                MyQualityMode recmod = (MyQualityMode)_SettingInfo.Recording.QualityId;
                 switch (recmod)
                 {
                     case MyQualityMode.DR_MODE:
