@@ -83,20 +83,20 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
         private Sony.VFTV.Framework.SendMsgEventHandler _SendMsgEventHandler;
         public ERRORCODE SendMsg(EVENT_ID eventID, EVENT_SUBID eventSubID, MODULE_ID senderModuleID, object[] inVar, ref object[] outVar)
         {
-            ERRORCODE RET = (ERRORCODE)Sony.VFTV.Common.ERRORCODE.ERR_CALLBACK_RESULT_SUCCEED;
+            ERRORCODE RET = ERRORCODE.ERR_CALLBACK_RESULT_SUCCEED;
             switch (eventID)
             {
-                case (EVENT_ID)EVENT_ID.EVENT_FRAMEWORK_INITIALIZE:
+                case EVENT_ID.EVENT_FRAMEWORK_INITIALIZE:
                     switch (eventSubID)
                     {
                         // 不能再Perment初始化数据库了，应统一放在Main中
-                        case (EVENT_SUBID)EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_REG_NOTIFYEVENT:
+                        case EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_REG_NOTIFYEVENT:
                             RegisterNotifyEvent();
                             _RemoteCommandReservation = new RemoteCommandReservation();
                             _AutoReservation = new AutoReservation();
                             break;
                         // 界面启动后，再开启自动更新数据功能（为了提高界面与后台架构集成的性能）
-                        case (EVENT_SUBID)EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZEUID_POSTINIT:
+                        case EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZEUID_POSTINIT:
 
                            
                             timer.Tick += new EventHandler(timer_Tick);
@@ -105,13 +105,13 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
                             osusumeTimer.Tick += new EventHandler(Osusume_Timer_Tick);
                             osusumeTimer.Interval = 60000;  // Jump detect, in 1min 
-                            if (VFTVUIInterfaceManager.IFWrapperManager.IFWrapperManagerInstance.RecommendedIFWrapperInstance.IsRecommendCanUse()!= (ERRORCODE)ERRORCODE.ERR_CALLBACK_RESULT_SUCCEED)
+                            if (VFTVUIInterfaceManager.IFWrapperManager.IFWrapperManagerInstance.RecommendedIFWrapperInstance.IsRecommendCanUse()!= ERRORCODE.ERR_CALLBACK_RESULT_SUCCEED)
                             {
                                 osusumeTimer.Start();
                             }
                             
                             break;
-                        case (EVENT_SUBID)EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_POSTFINI:
+                        case EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_POSTFINI:
                             if (timer.Enabled)
                             {
                                 timer.Stop();
@@ -121,7 +121,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                             
                             break;
                         // 本模块释放时，需停止自动更新，释放资源，等功能
-                        case (EVENT_SUBID)EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_RELEASE:
+                        case EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_RELEASE:
                             try
                             {
                                 if (_GetThumbNailThread.IsAlive)
@@ -138,11 +138,11 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                             _RemoteCommandReservation.RemoteCommandReservationThreadDispose();
                             break;
 
-                        case (EVENT_SUBID)EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_GETMODULE_ID:
-                            outVar[0] = (Sony.VFTV.Common.MODULE_ID)Sony.VFTV.Common.MODULE_ID.MODULE_ID_VFTV_PERMANENT;
+                        case EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_GETMODULE_ID:
+                            outVar[0] = MODULE_ID.MODULE_ID_VFTV_PERMANENT;
                             break;
 
-                        case (EVENT_SUBID)EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_GETUI_ID:
+                        case EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_GETUI_ID:
                             Sony.VFTV.Common.UI_ID[] UiList = new Sony.VFTV.Common.UI_ID[1] { Sony.VFTV.Common.UI_ID.UI_ID_VFTV_INITIALIZE };
                             outVar[0] = UiList;
                             break;
@@ -151,12 +151,12 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                             if (eventSubID <= EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_RELEASE
                                 || eventSubID >= EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_GETMODULE_ID)
                             {
-                                RET = (ERRORCODE)Sony.VFTV.Common.ERRORCODE.ERR_SYSTEM_CURRENT_STATE_NOT_SUPPORT_OP;
+                                RET = ERRORCODE.ERR_SYSTEM_CURRENT_STATE_NOT_SUPPORT_OP;
                             }
                             break;
                     }
                     break;
-                case (EVENT_ID)EVENT_ID.EVENT_FRAMEWORK_RESERVE:
+                case EVENT_ID.EVENT_FRAMEWORK_RESERVE:
                     if (null != _RemoteCommandReservation)
                     {
                         _RemoteCommandReservation.CheckTime();
@@ -250,7 +250,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 case EVENT_ID.EVENT_APP_DATABASE_DVB_UPDATE:
                     break;
 
-                case (EVENT_ID)EVENT_ID.EVENT_APP_DATABASE_EPG_UPDATE:
+                case EVENT_ID.EVENT_APP_DATABASE_EPG_UPDATE:
                     ReleaseTrace.FrameWorkCSTrace.NormalTrace("case EVENT_ID.EVENT_APP_DATABASE_EPG_UPDATE:(Receive)");
                     NeedAutoRec = true;
                     try
@@ -267,15 +267,15 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
                     break;
 
-                case (EVENT_ID)EVENT_ID.EVENT_APP_SETTING_CHANGE:
-                    RET = (ERRORCODE)Sony.VFTV.Common.ERRORCODE.ERR_CALLBACK_RESULT_SUCCEED;
+                case EVENT_ID.EVENT_APP_SETTING_CHANGE:
+                    RET = ERRORCODE.ERR_CALLBACK_RESULT_SUCCEED;
                     if (true == IsParentalChanged(eventSubID, senderModuleID, inVar, ref outVar))
                     {
                         RET = SettingParentalChanged();
                     }
                     break;
 
-                case (EVENT_ID)EVENT_ID.EVENT_APP_AVCEVENT:
+                case EVENT_ID.EVENT_APP_AVCEVENT:
                     object[] th1 = inVar[2] as object[];
                     if (th1 != null)
                     {
@@ -298,7 +298,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                     }
                     break;
 
-                case ((EVENT_ID)EVENT_ID.EVENT_APP_AutoReserve):
+                case EVENT_ID.EVENT_APP_AutoReserve:
                     AutoReservation.ReserveThreadEnum ReserveThread = (AutoReservation.ReserveThreadEnum)inVar[2];
                     ReleaseTrace.Output("AutoReservation.AutoReserveThread.state--->" + ReserveThread);
                     _AutoReservation.GetXmlDate();
@@ -335,10 +335,10 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                             break;
                     }
                     break;
-                case ((EVENT_ID)(EVENT_ID.EVENT_APP_MODULE_GET_THUMBNAILBUFFER_START)):
+                case EVENT_ID.EVENT_APP_MODULE_GET_THUMBNAILBUFFER_START:
                     lock (_Lock)
                     {
-                        if (EVENT_SUBID.EVENT_SUBID_ACQUIRE_NOTIFY == (EVENT_SUBID)eventSubID)
+                        if (EVENT_SUBID.EVENT_SUBID_ACQUIRE_NOTIFY == eventSubID)
                         {
                             if ((!bHasGetThumbNailFlag) && EnumContentType.Video.Equals(inVar[0])
                                 && EnumEventType.Viewing_Impression.Equals(inVar[1]))
@@ -346,7 +346,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                             }
                         }
                         //OTV delete cached thumbnail until new OTV come
-                        else if (EVENT_SUBID.EVENT_SUBID_LOCATION_CHANGE == (EVENT_SUBID)eventSubID
+                        else if (EVENT_SUBID.EVENT_SUBID_LOCATION_CHANGE == eventSubID
                                     && EnumEventType.New_Updated_ContentInfo.Equals(inVar[2]))
                         {
                             string thumbfile = inVar[0].ToString();
@@ -372,7 +372,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                         }
                     }
                     break;
-                case ((EVENT_ID)(EVENT_ID.EVENT_APP_MODULE_REC_UPDATE)):
+                case EVENT_ID.EVENT_APP_MODULE_REC_UPDATE:
                     // Reservation information is notified.
                     VFTVUIInterfaceManager.IFWrapperManager.IFWrapperManagerInstance.ReservationIFWrapperInstance.UpdateDataHandle += new UpdateAllDateHandle(NotifyGetRECComplate);
 
@@ -400,13 +400,13 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                     break;
 
                 case EVENT_ID.EVENT_APP_CONTENT_DIRECTORY_CHANGE:
-                case (EVENT_ID)EVENT_ID.EVENT_APP_VIEW_CHANGE:
-                case (EVENT_ID)(EVENT_ID.EVENT_APP_INDEPENDENT_VIEW_CHANGE):
-                    RET = (ERRORCODE)Sony.VFTV.Common.ERRORCODE.ERR_SYSTEM_CURRENT_STATE_NOT_SUPPORT_OP;
+                case EVENT_ID.EVENT_APP_VIEW_CHANGE:
+                case EVENT_ID.EVENT_APP_INDEPENDENT_VIEW_CHANGE:
+                    RET = ERRORCODE.ERR_SYSTEM_CURRENT_STATE_NOT_SUPPORT_OP;
                     break;
 
                 default:
-                    RET = (ERRORCODE)Sony.VFTV.Common.ERRORCODE.ERR_SYSTEM_CURRENT_STATE_NOT_SUPPORT_OP;
+                    RET = ERRORCODE.ERR_SYSTEM_CURRENT_STATE_NOT_SUPPORT_OP;
                     break;
             }
             return RET;
@@ -419,7 +419,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
         private ERRORCODE SettingParentalChanged()
         {
-            ERRORCODE ret = (ERRORCODE)Sony.VFTV.Common.ERRORCODE.ERR_CALLBACK_RESULT_SUCCEED;
+            ERRORCODE ret = ERRORCODE.ERR_CALLBACK_RESULT_SUCCEED;
             if (!IsBrowserOpend())
             {
                 ChangeThumbnailBuffer();
@@ -455,7 +455,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             object[] inVar = new object[1];
             object[] outVar = new object[1];
             inVar[0] = UI_ID.UI_ID_UICONTENTSEXPLORER;
-            FireSendMsgEvent((EVENT_ID)Sony.VFTV.Common.EVENT_ID.EVENT_FRAMEWORK_ISLOADED, (EVENT_SUBID)Sony.VFTV.Common.EVENT_SUBID.NULL, inVar, ref outVar);
+            FireSendMsgEvent(EVENT_ID.EVENT_FRAMEWORK_ISLOADED, EVENT_SUBID.NULL, inVar, ref outVar);
             if (null != outVar[0])
             {
                 try
@@ -601,7 +601,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
         private void Osusume_Timer_Tick(object sender, EventArgs e)
         {
-            if (VFTVUIInterfaceManager.IFWrapperManager.IFWrapperManagerInstance.RecommendedIFWrapperInstance.IsRecommendCanUse() == (ERRORCODE)ERRORCODE.ERR_CALLBACK_RESULT_SUCCEED)
+            if (VFTVUIInterfaceManager.IFWrapperManager.IFWrapperManagerInstance.RecommendedIFWrapperInstance.IsRecommendCanUse() == ERRORCODE.ERR_CALLBACK_RESULT_SUCCEED)
             {
                 osusumeTimer.Stop();
                 VFTVUIInterfaceManager.IFWrapperManager.IFWrapperManagerInstance.RecommendedIFWrapperInstance.UpdateRecommendedContents(true);
@@ -615,8 +615,8 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
         public ERRORCODE FireSendMsgEvent(EVENT_ID eventID, EVENT_SUBID eventSubID, object[] inVar, ref object[] outVar)
         {
-            if (null != _SendMsgEventHandler) { return _SendMsgEventHandler(eventID, eventSubID, (MODULE_ID)Sony.VFTV.Common.MODULE_ID.MODULE_ID_VFTV_PERMANENT, inVar, ref outVar); }
-            else { return (ERRORCODE)Sony.VFTV.Common.ERRORCODE.ERR_CALLBACK_RESULT_ERROR; }
+            if (null != _SendMsgEventHandler) { return _SendMsgEventHandler(eventID, eventSubID, MODULE_ID.MODULE_ID_VFTV_PERMANENT, inVar, ref outVar); }
+            else { return ERRORCODE.ERR_CALLBACK_RESULT_ERROR; }
 
         }
 
@@ -638,7 +638,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 EVENT_ID.EVENT_APP_SETTING_CHANGE, EVENT_ID.EVENT_WINDOW_MESSAGE_INTERUPT,EVENT_ID.EVENT_APP_TUNE_SERVICE_ENTERSTANDBY};
             object[] inVar = new object[1] { RecieveNotifyMessageList };
             object[] outVar = new object[0];
-            FireSendMsgEvent((EVENT_ID)EVENT_ID.EVENT_FRAMEWORK_INITIALIZE, (EVENT_SUBID)EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_CURRENT_RECIEVENOTIFY, inVar, ref outVar);
+            FireSendMsgEvent(EVENT_ID.EVENT_FRAMEWORK_INITIALIZE, EVENT_SUBID.EVENT_SUBID_FRAMEWORK_INITIALIZE_CURRENT_RECIEVENOTIFY, inVar, ref outVar);
         }
 
         private void GetThumbNail()
@@ -650,7 +650,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                     List<VideoItem> itmList = null;
                     int count = 0;
                     ERRORCODE ret = _IDBWrapper.SearchQVGAForThumbnail(ref itmList, ref count);
-                    if (ret == (ERRORCODE)ERRORCODE.ERR_CALLBACK_RESULT_SUCCEED && itmList != null && itmList.Count > 0)
+                    if (ret == ERRORCODE.ERR_CALLBACK_RESULT_SUCCEED && itmList != null && itmList.Count > 0)
                     {
                         strFilePath.Clear();
                         for (int i = 0; i < itmList.Count; i++)
@@ -712,7 +712,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 object[] msgData = new object[1];
                 object[] outVar = new object[1];
                 msgData[0] = UI_ID.UI_ID_UICONTENTSEXPLORER;
-                SendMessageEvent.SendEvent(Sony.VFTV.Common.EVENT_ID.EVENT_FRAMEWORK_ISLOADED, (EVENT_SUBID)Sony.VFTV.Common.EVENT_SUBID.NULL, (MODULE_ID)Sony.VFTV.Common.MODULE_ID.MODULE_ID_MSEXPORT, msgData, ref outVar);
+                SendMessageEvent.SendEvent(Sony.VFTV.Common.EVENT_ID.EVENT_FRAMEWORK_ISLOADED, EVENT_SUBID.NULL, MODULE_ID.MODULE_ID_MSEXPORT, msgData, ref outVar);
 
                 if (outVar[0] != null)
                 {
@@ -735,12 +735,12 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             switch (eventSubID)
             {
                 // device insert
-                case (EVENT_SUBID)Sony.VFTV.Common.EVENT_SUBID.EVENT_SUBID_NOTIFY_MSEXPORT_DEVICE_INSERT:
-                case (EVENT_SUBID)Sony.VFTV.Common.EVENT_SUBID.EVENT_SUBID_NOTIFY_MSEXPORT_DEVICE_CHECKMADEDONE:
+                case EVENT_SUBID.EVENT_SUBID_NOTIFY_MSEXPORT_DEVICE_INSERT:
+                case EVENT_SUBID.EVENT_SUBID_NOTIFY_MSEXPORT_DEVICE_CHECKMADEDONE:
                     refreshMSFlag = true;
                     break;
                 // media plug in
-                case (EVENT_SUBID)Sony.VFTV.Common.EVENT_SUBID.EVENT_SUBID_NOTIFY_MSEXPORT_MEDIA_INSERT:
+                case EVENT_SUBID.EVENT_SUBID_NOTIFY_MSEXPORT_MEDIA_INSERT:
                     if (null != inVar && 2 <= inVar.Length)
                     {
                         Sony.VFTV.AppLib.MEDIA_TYPE tmp = (Sony.VFTV.AppLib.MEDIA_TYPE)inVar[0];
@@ -752,7 +752,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                     }
                     break;
                 // device change notify
-                case (EVENT_SUBID)EVENT_SUBID.EVENT_SUBID_NOTIFY_MSEXPORT_FDDRIVE_CHANGE:
+                case EVENT_SUBID.EVENT_SUBID_NOTIFY_MSEXPORT_FDDRIVE_CHANGE:
                     if (null != inVar && 2 <= inVar.Length)
                     {
                         // spDeviceName & spDeviceInsertInformation is same data
