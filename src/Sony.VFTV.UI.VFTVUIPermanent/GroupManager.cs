@@ -276,15 +276,15 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                     break;
 
                 case EVENT_ID.EVENT_APP_AVCEVENT:
-                    object[] th1 = inVar[2] as object[];
-                    if (th1 != null)
+                    object[] iCommandChange = inVar[2] as object[];
+                    if (iCommandChange != null)
                     {
-                        switch ((EVENT_PARAM_UI_ICOMMAND_CHANGE)th1[0])
+                        switch ((EVENT_PARAM_UI_ICOMMAND_CHANGE)iCommandChange[0])
                         {
                             case EVENT_PARAM_UI_ICOMMAND_CHANGE.EVENT_PARAM_UI_ICOMMAND_GET_SESSION_INFO_CHANGE:
                                 if (null != _RemoteCommandReservation)
                                 {
-                                    _RemoteCommandReservation.ServiceFlagChanged((string)th1[1]);
+                                    _RemoteCommandReservation.ServiceFlagChanged((string)iCommandChange[1]);
                                 }
                                 break;
                             case EVENT_PARAM_UI_ICOMMAND_CHANGE.EVENT_PARAM_UI_ICOMMAND_GET_SESSION_INFO_RESULT:
@@ -460,8 +460,8 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             {
                 try
                 {
-                    bool obj = (bool)outVar[0];
-                    if (true == obj)
+                    bool isLoaded = (bool)outVar[0];
+                    if (true == isLoaded)
                     {
                         ReleaseTrace.Output("Browser: UI_ID_UICONTENTSEXPLORER has opened....");
                         _isOpend = true;
@@ -743,9 +743,9 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 case EVENT_SUBID.EVENT_SUBID_NOTIFY_MSEXPORT_MEDIA_INSERT:
                     if (null != inVar && 2 <= inVar.Length)
                     {
-                        Sony.VFTV.AppLib.MEDIA_TYPE tmp = (Sony.VFTV.AppLib.MEDIA_TYPE)inVar[0];
-                        if (tmp == Sony.VFTV.AppLib.MEDIA_TYPE.MEDIA_TYPE_EXPORTER_USB_WITH_PVR_MEDIA 
-                            || tmp == Sony.VFTV.AppLib.MEDIA_TYPE.MEDIA_TYPE_EXPORTER_CARDREADER_WITH_PVR_MEDIA)
+                        Sony.VFTV.AppLib.MEDIA_TYPE mediaType = (Sony.VFTV.AppLib.MEDIA_TYPE)inVar[0];
+                        if (mediaType == Sony.VFTV.AppLib.MEDIA_TYPE.MEDIA_TYPE_EXPORTER_USB_WITH_PVR_MEDIA 
+                            || mediaType == Sony.VFTV.AppLib.MEDIA_TYPE.MEDIA_TYPE_EXPORTER_CARDREADER_WITH_PVR_MEDIA)
                         {
                             refreshMSFlag = true;
                         }
