@@ -301,7 +301,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 case EVENT_ID.EVENT_APP_AutoReserve:
                     AutoReservation.ReserveThreadEnum ReserveThread = (AutoReservation.ReserveThreadEnum)inVar[2];
                     ReleaseTrace.Output("AutoReservation.AutoReserveThread.state--->" + ReserveThread);
-                    _AutoReservation.GetXmlDate();
+                    _AutoReservation.GetXmlData();
                     switch (ReserveThread)
                     {
                         case AutoReservation.ReserveThreadEnum.Reserve_Creat:

@@ -309,7 +309,6 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
                 ReleaseTrace.Output("AutoReserveInThread after getting list ");
 
-                delFLag = false;
                 delFLag = XmlFile.getCompareDeleteHistory();
                 if (delFLag)
                 {
@@ -389,7 +388,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
             ReleaseTrace.Output(msg, reserveList.Count.ToString());
 
             //如果从Xml获取数据不成功，返回。
-            if (recType != RecType.SD_TIMER_REC_TYPE_RECOM && GetXmlDate() == false)
+            if (recType != RecType.SD_TIMER_REC_TYPE_RECOM && GetXmlData() == false)
             {
                 ReleaseTrace.Output("AutoReservation Read Xml Fail");
                 return;
@@ -771,9 +770,8 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
                 IFWrapperManager.IFWrapperManagerInstance.ReservationIFWrapperInstance.GetAllReservationItem(out tempItems);
                 if (tempItems != null)
                 {
-                    foreach (TimerRecItem itemTemp in tempItems)
+                    foreach (TimerRecItem item in tempItems)
                     {
-                        TimerRecItem item = itemTemp;
                         if (IsSusPend)
                         {
                             ReserveSuspend();
@@ -955,13 +953,9 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
            
         }
 
-        public bool GetXmlDate()
+        public bool GetXmlData()
         {
-            bool retFlag = false;
-
-            retFlag = XmlFile.getXmlData();
-
-            return retFlag;
+            return XmlFile.getXmlData();
         }
         #endregion
 
