@@ -808,7 +808,7 @@ namespace Sony.VFTV.UI.VFTVUIPermanent
 
                             if (find == false)
                             {
-                                IFWrapperManager.IFWrapperManagerInstance.ReservationIFWrapperInstance.CancelTimerRec((ulong)item.timerRecID);
+                                IFWrapperManager.IFWrapperManagerInstance.ReservationIFWrapperInstance.CancelTimerRec(item.timerRecID);
                                 System.Threading.Thread.Sleep(SleepTime);
                             }
                         }
